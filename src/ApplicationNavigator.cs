@@ -111,6 +111,7 @@ namespace EvviRa
         {
           Frame         = window;
           RootSpace     = (Grid) Frame.Content;
+          Chrome        = (Panel)chromePanel;
           ActivitySpace = (Panel)activityPanel;
 
           _mediator = new Mediator();
@@ -131,7 +132,11 @@ namespace EvviRa
         }
         //-------------------------------------------------------------------------------
 
-        public ANViewEntry DefaultView { get; set; }
+        public ANViewEntry DefaultView
+        {
+          get                                   { return _defaultView; }
+          set                                   { _defaultView = value; }
+        }
         //-------------------------------------------------------------------------------
 
         public Mediator Mediator

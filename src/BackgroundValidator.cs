@@ -5,6 +5,12 @@ using System.Windows.Threading;
 namespace EvviRa
 {
   //--------------------------------------------------------------------------------------
+  public delegate bool ValidatinMethodDelegate(string value);
+
+  //--------------------------------------------------------------------------------------
+  public enum ValidatedStateType { Unknown, Disabled, Success, Error }
+
+  //--------------------------------------------------------------------------------------
   public class BackgroundValidator:IDisposable
   {
     public event EventHandler ValidationChanged;
@@ -110,7 +116,10 @@ namespace EvviRa
           continue;
 
         if (_validations[i].Updated == false)
+        {
+          passed = passed && _validations[i].Validated;
           continue;
+        }
 
         _validations[i].Updated = false;
 
