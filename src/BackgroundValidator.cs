@@ -193,6 +193,7 @@ namespace EvviRa
         return;
 
       entry.Enabled = true;
+      _changesMade = true;
     }
     //--------------------------------------------
     public void DisableValidation(string name)
@@ -203,6 +204,7 @@ namespace EvviRa
         return;
 
       entry.Enabled = false;
+      _changesMade = true;
     }
 
     //--------------------------------------------
@@ -232,7 +234,8 @@ namespace EvviRa
 
       ValidationPassed = DoValidations();
 
-      _timer.IsEnabled = true;
+      if (_timer != null)
+        _timer.IsEnabled = true;
     }
 
     //--------------------------------------------

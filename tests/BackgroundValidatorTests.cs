@@ -35,6 +35,21 @@ namespace EvviRa.Tests
     }
 
     [Fact]
+    public void HandlerMayStopTheValidator()
+    {
+      BackgroundValidator validator = new BackgroundValidator();
+      int changes = 0;
+      validator.ValidationChanged += (s, e) => { changes++; validator.Dispose(); };
+      validator.AppendValidation("A", NotEmpty);
+      validator.Start();
+
+      validator.UpdateValue("A", "a");
+      Assert.True(Pump.Until(() => changes == 1));
+      validator.UpdateValue("A", "");
+      Assert.False(Pump.Until(() => changes == 2, 300));
+    }
+
+    [Fact]
     public void AppendValidationRefusals()
     {
       BackgroundValidator validator = new BackgroundValidator();
@@ -63,9 +78,11 @@ namespace EvviRa.Tests
       validator.UpdateValue("A", "");
       Assert.True(Pump.Until(() => changes == 1));
       validator.DisableValidation("A");
-      validator.ForceAllValidations();
       Assert.True(Pump.Until(() => changes == 2));
       Assert.True(validator.ValidationPassed);
+      validator.EnableValidation("A");
+      Assert.True(Pump.Until(() => changes == 3));
+      Assert.False(validator.ValidationPassed);
       validator.Stop();
     }
 
