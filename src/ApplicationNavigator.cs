@@ -580,7 +580,7 @@ namespace EvviRa
     public  class ApplicationNavigatorWithController:ApplicationNavigatorBase
     {
       private ANViewEntry _hubControl;
-      private Panel       _taskSpace;
+      private Panel       _controlSpace;
 
       //--------------------------------------------
       public ANViewEntry Controller
@@ -592,8 +592,8 @@ namespace EvviRa
       //--------------------------------------------
       public Panel ControlSpace
       {
-        get                                 { return _taskSpace; }
-        set                                 { _taskSpace = value; }
+        get                                 { return _controlSpace; }
+        set                                 { _controlSpace = value; }
       }
       //-----------------------------------------
 
